@@ -1,0 +1,209 @@
+// A plain stand-in for Unity's engine, written for this project's scripts: physics on axis-aligned world
+// boxes, with the members that src/ calls. No real physics engine: bodies fall and rest, nothing spins.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum QueryTriggerInteraction
+	{
+		UseGlobal,
+		Ignore,
+		Collide
+	}
+
+	public struct LayerMask
+	{
+		public int value;
+		public static implicit operator int(LayerMask mask) => mask.value;
+		public static implicit operator LayerMask(int value) => new LayerMask { value = value };
+		public static int NameToLayer(string layerName) => Array.IndexOf(Host.layers, layerName);
+	}
+
+	public struct Ray
+	{
+		public Vector3 origin, direction;
+
+		public Ray(Vector3 origin, Vector3 direction)
+		{
+			this.origin = origin;
+			this.direction = direction.normalized;
+		}
+	}
+
+	public struct RaycastHit
+	{
+		public Vector3 point;
+		public Collider collider;
+		public Transform transform => collider.transform;
+	}
+
+	public class Collision
+	{
+		public Collider collider;
+		public Transform transform => collider.transform;
+	}
+
+	public class Collider : Component
+	{
+		public bool isTrigger;
+		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center, size = new Vector3(1, 1, 1);
+		internal Vector3 Min => transform.position + transform.rotation * center - size / 2;
+		internal Vector3 Max => transform.position + transform.rotation * center + size / 2;
+	}
+
+	public class Rigidbody : Component
+	{
+		public bool isKinematic;
+		public float mass = 1;
+		internal Vector3 velocity, force;
+		internal Vector3? target;
+
+		/// <summary>
+		/// Applied at the physics step; the last call wins.
+		/// </summary>
+		public void MovePosition(Vector3 position) => target = position;
+
+		public void AddForce(Vector3 force) => this.force += force;
+	}
+
+	public static class Physics
+	{
+		internal static HashSet<(BoxCollider, BoxCollider)> contacts = new HashSet<(BoxCollider, BoxCollider)>();
+
+		static bool Overlap(Vector3 min1, Vector3 max1, Vector3 min2, Vector3 max2) =>
+			min1.x <= max2.x && min2.x <= max1.x && min1.y <= max2.y && min2.y <= max1.y && min1.z <= max2.z && min2.z <= max1.z;
+
+		static IEnumerable<BoxCollider> OnLayers(int layerMask) => Host.All<BoxCollider>().Where(c => (layerMask & 1 << c.gameObject.layer) != 0);
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) =>
+			Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
+
+		/// <summary>
+		/// The nearest box that the ray enters within maxDistance; a ray that starts inside a box misses it.
+		/// </summary>
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
+		{
+			hitInfo = default;
+			var d = direction.normalized;
+			foreach (var c in OnLayers(layerMask).Where(c => !c.isTrigger || queryTriggerInteraction != QueryTriggerInteraction.Ignore))
+			{
+				Vector3 min = c.Min, max = c.Max;
+				float near = float.NegativeInfinity, far = float.PositiveInfinity;
+				for (int i = 0; i < 3; i++)
+				{
+					if (d[i] == 0)
+					{
+						near = origin[i] < min[i] || origin[i] > max[i] ? float.PositiveInfinity : near;
+						continue;
+					}
+					float t1 = (min[i] - origin[i]) / d[i], t2 = (max[i] - origin[i]) / d[i];
+					near = Math.Max(near, Math.Min(t1, t2));
+					far = Math.Min(far, Math.Max(t1, t2));
+				}
+				if (near >= 0 && near <= far && near <= maxDistance)
+				{
+					maxDistance = near;
+					hitInfo = new RaycastHit { point = origin + d * near, collider = c };
+				}
+			}
+			return hitInfo.collider != null;
+		}
+
+		public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask) =>
+			OnLayers(layerMask).Where(c => Overlap(c.Min, c.Max, center - halfExtents, center + halfExtents)).ToArray<Collider>();
+
+		/// <summary>
+		/// Moves the bodies, then sends the enter messages of pairs that newly overlap.
+		/// </summary>
+		internal static void Step()
+		{
+			var boxes = Host.All<BoxCollider>();
+			foreach (var body in Host.All<Rigidbody>())
+			{
+				if (body.target is Vector3 target)
+				{
+					body.transform.position = target;
+				}
+				body.target = null;
+				if (!body.isKinematic)
+				{
+					Fall(body, boxes);
+				}
+			}
+
+			var now = new HashSet<(BoxCollider, BoxCollider)>();
+			var entered = new List<(BoxCollider, BoxCollider)>();
+			var placed = boxes.Select(c => (c, body: c.attachedRigidbody, min: c.Min, max: c.Max)).ToList();
+			for (int i = 0; i < placed.Count; i++)
+			{
+				for (int j = i + 1; j < placed.Count; j++)
+				{
+					var (a, b) = (placed[i], placed[j]);
+					if (a.body != b.body && Overlap(a.min, a.max, b.min, b.max))
+					{
+						now.Add((a.c, b.c));
+						if (!contacts.Contains((a.c, b.c)) && !contacts.Contains((b.c, a.c)))
+						{
+							entered.Add((a.c, b.c));
+						}
+					}
+				}
+			}
+			contacts = now;
+			foreach (var (a, b) in entered)
+			{
+				if (!Host.Doomed(a.gameObject) && !Host.Doomed(b.gameObject) && a.attachedRigidbody != b.attachedRigidbody)
+				{
+					Tell(a, b, a.isTrigger || b.isTrigger);
+					Tell(b, a, a.isTrigger || b.isTrigger);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gravity and force move the body; it comes to rest on top of the solid box it lands on.
+		/// </summary>
+		static void Fall(Rigidbody body, List<BoxCollider> boxes)
+		{
+			body.velocity += (body.force / body.mass + Vector3.down * 9.81f) * Time.deltaTime;
+			body.force = Vector3.zero;
+			body.transform.position += body.velocity * Time.deltaTime;
+			float fall = -body.velocity.y * Time.deltaTime, lift = -1;
+			var solid = boxes.Where(c => !c.isTrigger).ToLookup(c => c.attachedRigidbody == body);
+			foreach (var own in solid[true])
+			{
+				foreach (var other in solid[false])
+				{
+					if (fall >= 0 && Overlap(own.Min, own.Max, other.Min, other.Max) && own.Min.y + fall >= other.Max.y - 0.001f)
+					{
+						lift = Math.Max(lift, other.Max.y - own.Min.y);
+					}
+				}
+			}
+			if (lift >= 0)
+			{
+				body.transform.position += Vector3.up * lift;
+				body.velocity = Vector3.zero;
+			}
+		}
+
+		static void Tell(Collider self, Collider other, bool trigger)
+		{
+			string message = trigger ? "OnTriggerEnter" : "OnCollisionEnter";
+			object argument = trigger ? other : new Collision { collider = other };
+			Host.Send(self.gameObject, message, argument);
+			var body = self.attachedRigidbody;
+			if (body != null && body.gameObject != self.gameObject)
+			{
+				Host.Send(body.gameObject, message, argument);
+			}
+		}
+	}
+}
