@@ -105,6 +105,7 @@ public class MainMenuController : MonoBehaviour
 	// Update is called once per frame
 	void LateUpdate()
     {
+		HandleMouseSelection();
 		if (Input.GetKeyDown(KeyCode.DownArrow))
 		{
 			SelectButton(currentSelectedButtonID + 1);
