@@ -33,6 +33,12 @@ public static class Program
 		Host.layers[8] = "Hitbox";
 		Host.layers[9] = "Ground";
 		Host.layers[10] = "Wall";
+		Host.layers[11] = "Attack";
+		for (int layer = 0; layer < 32; layer++)
+		{
+			Physics.IgnoreLayerCollision(8, layer);
+			Physics.IgnoreLayerCollision(11, layer);
+		}
 		Host.Scene((int)Scenes.Boot, () => new GameObject("Main").AddComponent<Main>());
 		Host.Scene((int)Scenes.Menu, Menu);
 		Host.Scene((int)Scenes.Level, Level);
@@ -161,8 +167,8 @@ public static class Program
 	}
 
 	/// <summary>
-	/// A 20 x 20 ground with its top at y 0, a wall across z 7, open edges elsewhere, a kill plane at
-	/// y -10, and four players at (+-3, 1, +-3).
+	/// A 20 x 20 ground with its top at y 0, walled 2 high along its edges, a kill plane at y -10, and four
+	/// players at (+-3, 1, +-3).
 	/// </summary>
 	static void Level()
 	{
@@ -185,7 +191,10 @@ public static class Program
 		Set(spawner, "pieces", new[] { Piece(Tower.ETowerPieces.Sword, 10), Piece(Tower.ETowerPieces.Shield, 5), Piece(Tower.ETowerPieces.Magic, 8) });
 
 		Box(Child("Ground", null, new Vector3(0, -0.5f, 0)), Vector3.zero, new Vector3(20, 1, 20), false).gameObject.layer = 9;
-		Box(Child("Wall", null, new Vector3(0, 1, 7)), Vector3.zero, new Vector3(20, 2, 1), false).gameObject.layer = 10;
+		foreach (var (x, z) in new[] { (0f, 9.5f), (0f, -9.5f), (9.5f, 0f), (-9.5f, 0f) })
+		{
+			Box(Child("Wall", null, new Vector3(x, 1, z)), Vector3.zero, new Vector3(x == 0 ? 20 : 1, 2, z == 0 ? 20 : 1), false).gameObject.layer = 10;
+		}
 		Box(Child("KillPlane", null, new Vector3(0, -10, 0)), Vector3.zero, new Vector3(200, 1, 200), false).gameObject.tag = "KillPlane";
 
 		Set(gameController, "collectSpawner", spawner);
@@ -196,7 +205,8 @@ public static class Program
 		new TowerPieceStats.PieceTypeData { AttackSword = sword, AttackShield = shield, AttackMagic = magic };
 
 	/// <summary>
-	/// A piece prefab: its hitbox on the Hitbox layer, and one attack box reaching 1.75 ahead of it.
+	/// A piece prefab: its hitbox on the Hitbox layer, and one attack box reaching 1.75 ahead of it; the
+	/// layer collision matrix keeps both out of the trigger and collision messages.
 	/// </summary>
 	static TowerPiece Piece(Tower.ETowerPieces type, float attack)
 	{
@@ -211,7 +221,9 @@ public static class Program
 		model.AddComponent<MeshRenderer>().sharedMaterial = new Material(type.ToString());
 		model.AddComponent<MaterialPieceColor>().materialName = type.ToString();
 		piece.model = model.transform;
-		piece.AttackBoxes = new[] { Box(Child("AttackBox", g.transform, Vector3.forward), Vector3.zero, new Vector3(1, 0.8f, 1.5f), true) };
+		var attackBox = Child("AttackBox", g.transform, Vector3.forward);
+		attackBox.layer = 11;
+		piece.AttackBoxes = new[] { Box(attackBox, Vector3.zero, new Vector3(1, 0.8f, 1.5f), true) };
 		return piece;
 	}
 
@@ -228,7 +240,7 @@ public static class Program
 		var motor = g.AddComponent<PlayerMotor>();
 		g.AddComponent<Rigidbody>().isKinematic = true;
 		g.AddComponent<PlayerCollect>();
-		Box(g, new Vector3(0, -0.4f, 0), new Vector3(0.8f, 1, 0.8f), true);
+		Box(g, new Vector3(0, -0.4f, 0), new Vector3(0.6f, 1, 0.6f), true);
 
 		var body = Child("Body", g.transform, Vector3.zero);
 		body.AddComponent<MeshRenderer>().sharedMaterial = new Material("Body");

@@ -181,6 +181,8 @@ namespace UnityEngine
 		static readonly List<(MonoBehaviour owner, IEnumerator routine)> routines = new List<(MonoBehaviour, IEnumerator)>();
 		static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 		static bool building;
+		internal static int changes;
+		static readonly Dictionary<Type, (int changes, IList found)> found = new Dictionary<Type, (int, IList)>();
 
 		/// <summary>
 		/// Gives a build index the layout of its scene.
@@ -192,7 +194,7 @@ namespace UnityEngine
 		/// </summary>
 		public static GameObject Prefab(GameObject asset)
 		{
-			roots.Remove(asset);
+			asset.transform.Detach();
 			return asset;
 		}
 
@@ -204,6 +206,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			roots.Clear();
+			changes++;
 			doomed.Clear();
 			loads.Clear();
 			routines.Clear();
@@ -306,21 +309,27 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// The components of type T on the active objects of the loaded scenes.
+		/// The components of type T on the active objects of the loaded scenes, found again after each
+		/// change to the hierarchy; the list is not to be changed.
 		/// </summary>
 		internal static List<T> All<T>()
 		{
-			var found = new List<T>();
+			if (found.TryGetValue(typeof(T), out var last) && last.changes == changes)
+			{
+				return (List<T>)last.found;
+			}
+			var list = new List<T>();
 			void Walk(GameObject g)
 			{
 				if (g.active)
 				{
-					found.AddRange(g.components.OfType<T>());
+					list.AddRange(g.components.OfType<T>());
 					g.transform.children.ForEach(c => Walk(c.gameObject));
 				}
 			}
-			roots.ToList().ForEach(Walk);
-			return found;
+			roots.ForEach(Walk);
+			found[typeof(T)] = (changes, list);
+			return list;
 		}
 
 		/// <summary>

@@ -144,7 +144,7 @@ namespace UnityEngine
 		{
 			this.name = name;
 			components.Add(new Transform { gameObject = this });
-			Host.roots.Add(this);
+			transform.Attach(null);
 		}
 
 		public Transform transform => (Transform)components[0];
@@ -154,6 +154,7 @@ namespace UnityEngine
 		public void SetActive(bool value)
 		{
 			active = value;
+			Host.changes++;
 			Host.Wake();
 		}
 
@@ -162,6 +163,7 @@ namespace UnityEngine
 			var c = (Component)Activator.CreateInstance(componentType);
 			c.gameObject = this;
 			components.Add(c);
+			Host.changes++;
 			Host.Wake();
 			return c;
 		}
@@ -240,11 +242,13 @@ namespace UnityEngine
 				parentTransform.children.Remove(this);
 			}
 			Host.roots.Remove(gameObject);
+			Host.changes++;
 		}
 
 		internal void Attach(Transform value)
 		{
 			parentTransform = value;
+			Host.changes++;
 			if (value != null)
 			{
 				value.children.Add(this);

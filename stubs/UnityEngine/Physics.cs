@@ -1,5 +1,5 @@
 // A plain stand-in for Unity's engine, written for this project's scripts: physics on axis-aligned world
-// boxes, with the members that src/ calls. No real physics engine: bodies fall and rest, nothing spins.
+// boxes (a turned box takes the world box around it), with the members that src/ calls. No real physics engine: bodies fall and rest, nothing spins.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,8 +54,8 @@ namespace UnityEngine
 	public class BoxCollider : Collider
 	{
 		public Vector3 center, size = new Vector3(1, 1, 1);
-		internal Vector3 Min => transform.position + transform.rotation * center - size / 2;
-		internal Vector3 Max => transform.position + transform.rotation * center + size / 2;
+		internal Vector3 Min => transform.position + transform.rotation * center - Physics.Extent(transform.rotation, size / 2);
+		internal Vector3 Max => transform.position + transform.rotation * center + Physics.Extent(transform.rotation, size / 2);
 	}
 
 	public class Rigidbody : Component
@@ -76,9 +76,30 @@ namespace UnityEngine
 	public static class Physics
 	{
 		internal static HashSet<(BoxCollider, BoxCollider)> contacts = new HashSet<(BoxCollider, BoxCollider)>();
+		static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
+
+		/// <summary>
+		/// The project's layer collision matrix: boxes on these layers send each other nothing.
+		/// </summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2)
+		{
+			ignored.Add((layer1, layer2));
+			ignored.Add((layer2, layer1));
+		}
+
+		static bool Collide(Collider a, Collider b) => !ignored.Contains((a.gameObject.layer, b.gameObject.layer));
 
 		static bool Overlap(Vector3 min1, Vector3 max1, Vector3 min2, Vector3 max2) =>
 			min1.x <= max2.x && min2.x <= max1.x && min1.y <= max2.y && min2.y <= max1.y && min1.z <= max2.z && min2.z <= max1.z;
+
+		/// <summary>
+		/// The half size of the world box around a turned box.
+		/// </summary>
+		internal static Vector3 Extent(Quaternion rotation, Vector3 half)
+		{
+			Vector3 a = rotation * new Vector3(half.x, 0, 0), b = rotation * new Vector3(0, half.y, 0), c = rotation * new Vector3(0, 0, half.z);
+			return new Vector3(Math.Abs(a.x) + Math.Abs(b.x) + Math.Abs(c.x), Math.Abs(a.y) + Math.Abs(b.y) + Math.Abs(c.y), Math.Abs(a.z) + Math.Abs(b.z) + Math.Abs(c.z));
+		}
 
 		static IEnumerable<BoxCollider> OnLayers(int layerMask) => Host.All<BoxCollider>().Where(c => (layerMask & 1 << c.gameObject.layer) != 0);
 
@@ -117,14 +138,13 @@ namespace UnityEngine
 		}
 
 		public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask) =>
-			OnLayers(layerMask).Where(c => Overlap(c.Min, c.Max, center - halfExtents, center + halfExtents)).ToArray<Collider>();
+			OnLayers(layerMask).Where(c => Overlap(c.Min, c.Max, center - Extent(orientation, halfExtents), center + Extent(orientation, halfExtents))).ToArray<Collider>();
 
 		/// <summary>
 		/// Moves the bodies, then sends the enter messages of pairs that newly overlap.
 		/// </summary>
 		internal static void Step()
 		{
-			var boxes = Host.All<BoxCollider>();
 			foreach (var body in Host.All<Rigidbody>())
 			{
 				if (body.target is Vector3 target)
@@ -132,21 +152,22 @@ namespace UnityEngine
 					body.transform.position = target;
 				}
 				body.target = null;
-				if (!body.isKinematic)
-				{
-					Fall(body, boxes);
-				}
+			}
+			var placed = Place();
+			foreach (var body in Host.All<Rigidbody>().Where(b => !b.isKinematic))
+			{
+				Fall(body, placed);
 			}
 
+			placed = Place();
 			var now = new HashSet<(BoxCollider, BoxCollider)>();
 			var entered = new List<(BoxCollider, BoxCollider)>();
-			var placed = boxes.Select(c => (c, body: c.attachedRigidbody, min: c.Min, max: c.Max)).ToList();
 			for (int i = 0; i < placed.Count; i++)
 			{
 				for (int j = i + 1; j < placed.Count; j++)
 				{
 					var (a, b) = (placed[i], placed[j]);
-					if (a.body != b.body && Overlap(a.min, a.max, b.min, b.max))
+					if (Overlap(a.min, a.max, b.min, b.max) && a.body != b.body && Collide(a.c, b.c))
 					{
 						now.Add((a.c, b.c));
 						if (!contacts.Contains((a.c, b.c)) && !contacts.Contains((b.c, a.c)))
@@ -167,23 +188,27 @@ namespace UnityEngine
 			}
 		}
 
+		static List<(BoxCollider c, Rigidbody body, Vector3 min, Vector3 max)> Place() =>
+			Host.All<BoxCollider>().Select(c => (c, c.attachedRigidbody, c.Min, c.Max)).ToList();
+
 		/// <summary>
 		/// Gravity and force move the body; it comes to rest on top of the solid box it lands on.
 		/// </summary>
-		static void Fall(Rigidbody body, List<BoxCollider> boxes)
+		static void Fall(Rigidbody body, List<(BoxCollider c, Rigidbody body, Vector3 min, Vector3 max)> placed)
 		{
 			body.velocity += (body.force / body.mass + Vector3.down * 9.81f) * Time.deltaTime;
 			body.force = Vector3.zero;
-			body.transform.position += body.velocity * Time.deltaTime;
-			float fall = -body.velocity.y * Time.deltaTime, lift = -1;
-			var solid = boxes.Where(c => !c.isTrigger).ToLookup(c => c.attachedRigidbody == body);
+			var move = body.velocity * Time.deltaTime;
+			body.transform.position += move;
+			float lift = -1;
+			var solid = placed.Where(p => !p.c.isTrigger).ToLookup(p => p.body == body);
 			foreach (var own in solid[true])
 			{
-				foreach (var other in solid[false])
+				foreach (var other in solid[false].Where(p => Collide(own.c, p.c)))
 				{
-					if (fall >= 0 && Overlap(own.Min, own.Max, other.Min, other.Max) && own.Min.y + fall >= other.Max.y - 0.001f)
+					if (move.y <= 0 && Overlap(own.min + move, own.max + move, other.min, other.max) && own.min.y >= other.max.y - 0.001f)
 					{
-						lift = Math.Max(lift, other.Max.y - own.Min.y);
+						lift = Math.Max(lift, other.max.y - own.min.y - move.y);
 					}
 				}
 			}
