@@ -166,7 +166,7 @@ public class MatchTests : Play
 		var tower = Player(1);
 		Stack(tower, Sword, Magic);
 		Do("key Space");
-		Assert.All(tower.pieces, p => Assert.Equal((20f, "Attack"), (p.health, p.anim.trigger)));
+		Assert.Equal(new[] { (20f, "Attack"), (20f, "Attack") }, tower.pieces.Select(p => (p.health, p.anim.trigger)));
 	}
 
 	[Fact]
@@ -176,11 +176,12 @@ public class MatchTests : Play
 		Stack(tower, Sword, Shield, Magic);
 		Do("axis Controller0Axis1 1", "run 10", "axis Controller0Axis1 0");
 		Assert.NotEqual(0, tower.pieces[0].transform.localRotation.z);
+		var upright = tower.pieces[0];
 		tower.pieces[1].transform.localRotation = Quaternion.Euler(120, 0, 0);
 		Do("run 1");
 		Assert.Equal(2, tower.PieceCount);
 		Do("run 1");
-		Assert.Equal(1, tower.PieceCount);
+		Assert.Equal(new[] { upright }, tower.pieces);
 	}
 
 	[Fact]
@@ -188,10 +189,13 @@ public class MatchTests : Play
 	{
 		var camera = Camera.main.GetComponent<CameraController>();
 		var players = camera.Players.Select(p => p.transform).ToList();
+		Stack(Player(1), Sword, Sword, Sword, Sword);
 		Do("run 200");
 		var mean = players.Aggregate(Vector3.zero, (sum, p) => sum + p.position / 4);
 		float spread = players.Max(a => players.Max(b => Vector3.Distance(a.position, b.position)));
-		Assert.True(Vector3.Distance(mean - (spread + 10) * Vector3.forward + Vector3.up, camera.transform.position) < 1.5f);
+		int tallest = players.Max(p => p.GetComponent<Tower>().PieceCount);
+		Assert.True(tallest > 0);
+		Assert.True(Vector3.Distance(mean - (spread + tallest + 10) * Vector3.forward + Vector3.up * (tallest / 2f + 1), camera.transform.position) < 1.5f);
 		camera.ShowPlayer(camera.Players[2]);
 		Do("run 200");
 		Assert.True(Vector3.Distance(players[2].position - 10 * Vector3.forward + Vector3.up, camera.transform.position) < 1.5f);
