@@ -124,12 +124,12 @@ public static class Program
 	}
 
 	/// <summary>
-	/// The camera looks from (0, 1, -10) along z at the two buttons, Play above Quit.
+	/// Away from the arena, the camera looks from (0, 1, -110) along z at the two buttons, Play above Quit.
 	/// </summary>
 	static void Menu()
 	{
 		var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-		camera.transform.position = new Vector3(0, 1, -10);
+		camera.transform.position = new Vector3(0, 1, -110);
 		camera.AddComponent<Camera>();
 		var intro = camera.AddComponent<Animator>();
 		intro.AddEvent("IntroCam_Start", 1, "OnStartNecromancer");
@@ -138,7 +138,7 @@ public static class Program
 		Child("Winner", camera.transform, Vector3.zero).SetActive(false);
 
 		var necromancer = new GameObject("Necromancer");
-		necromancer.transform.position = new Vector3(0, 0, 10);
+		necromancer.transform.position = new Vector3(0, 0, -90);
 		Set(introController, "necromancer", necromancer.AddComponent<Animator>());
 		necromancer.SetActive(false);
 
@@ -156,7 +156,7 @@ public static class Program
 	static Button3D Button(string name, float height, Material material, UnityAction onClick)
 	{
 		var g = new GameObject(name) { layer = 5 };
-		g.transform.position = new Vector3(0, height, -5);
+		g.transform.position = new Vector3(0, height, -105);
 		var button = g.AddComponent<Button3D>();
 		button.textmesh = g.AddComponent<MeshRenderer>();
 		button.textmesh.sharedMaterial = material;

@@ -282,9 +282,13 @@ namespace UnityEngine
 
 		static bool Advance(MonoBehaviour owner, IEnumerator routine)
 		{
-			if (owner.destroyed || routine.Current is AsyncOperation { isDone: false })
+			if (owner.destroyed)
 			{
-				return !owner.destroyed;
+				return false;
+			}
+			if (routine.Current is AsyncOperation { isDone: false })
+			{
+				return true;
 			}
 			try
 			{

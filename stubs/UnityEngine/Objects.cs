@@ -268,7 +268,7 @@ namespace UnityEngine
 		public Quaternion rotation
 		{
 			get => parent == null ? localRotation : parent.rotation * localRotation;
-			set => localRotation = parent == null ? value : Quaternion.Inverse(parent.rotation) * value;
+			set => localRotation = (parent == null ? value : Quaternion.Inverse(parent.rotation) * value).normalized;
 		}
 
 		public Vector3 forward => rotation * Vector3.forward;
