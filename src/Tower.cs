@@ -122,11 +122,6 @@ public class Tower : MonoBehaviour
 
 		piece.ResetHealth();
 
-		foreach (var color in piece.GetComponentsInChildren<MaterialPieceColor>())
-		{
-			color.ResetColor();
-		}
-
 		// Must run before ReorderPieces so the piece is gone from the list being re-parented.
 		ReassignPiece(piece, null);
 		col.piece = piece;
@@ -146,6 +141,12 @@ public class Tower : MonoBehaviour
 		col.GetComponent<Rigidbody>().AddForce(forwardDirection * 500);
 
 		ReorderPieces();
+
+		// Only once the pieces above are chained back onto the tower, so that they keep their colour.
+		foreach (var color in piece.GetComponentsInChildren<MaterialPieceColor>())
+		{
+			color.ResetColor();
+		}
 	}
 
 	/// <summary>
