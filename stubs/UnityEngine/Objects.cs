@@ -44,8 +44,9 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			var copy = Copy(original, null);
-			Owner(copy).transform.localPosition = position;
-			Owner(copy).transform.localRotation = rotation;
+			var root = Owner(copy).transform;
+			root.localPosition = position;
+			root.localRotation = rotation;
 			Host.Wake();
 			return copy;
 		}

@@ -54,8 +54,18 @@ namespace UnityEngine
 	public class BoxCollider : Collider
 	{
 		public Vector3 center, size = new Vector3(1, 1, 1);
-		internal Vector3 Min => transform.position + transform.rotation * center - Physics.Extent(transform.rotation, size / 2);
-		internal Vector3 Max => transform.position + transform.rotation * center + Physics.Extent(transform.rotation, size / 2);
+		/// <summary>
+		/// The corners of the world box around this box.
+		/// </summary>
+		internal (Vector3 min, Vector3 max) Bounds
+		{
+			get
+			{
+				Quaternion rotation = transform.rotation;
+				Vector3 middle = transform.position + rotation * center, extent = Physics.Extent(rotation, size / 2);
+				return (middle - extent, middle + extent);
+			}
+		}
 	}
 
 	public class Rigidbody : Component
@@ -115,7 +125,7 @@ namespace UnityEngine
 			var d = direction.normalized;
 			foreach (var c in OnLayers(layerMask).Where(c => !c.isTrigger || queryTriggerInteraction != QueryTriggerInteraction.Ignore))
 			{
-				Vector3 min = c.Min, max = c.Max;
+				var (min, max) = c.Bounds;
 				float near = float.NegativeInfinity, far = float.PositiveInfinity;
 				for (int i = 0; i < 3; i++)
 				{
@@ -137,8 +147,11 @@ namespace UnityEngine
 			return hitInfo.collider != null;
 		}
 
-		public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask) =>
-			OnLayers(layerMask).Where(c => Overlap(c.Min, c.Max, center - Extent(orientation, halfExtents), center + Extent(orientation, halfExtents))).ToArray<Collider>();
+		public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask)
+		{
+			var extent = Extent(orientation, halfExtents);
+			return OnLayers(layerMask).Where(c => c.Bounds is var (min, max) && Overlap(min, max, center - extent, center + extent)).ToArray<Collider>();
+		}
 
 		/// <summary>
 		/// Moves the bodies, then sends the enter messages of pairs that newly overlap.
@@ -189,7 +202,11 @@ namespace UnityEngine
 		}
 
 		static List<(BoxCollider c, Rigidbody body, Vector3 min, Vector3 max)> Place() =>
-			Host.All<BoxCollider>().Select(c => (c, c.attachedRigidbody, c.Min, c.Max)).ToList();
+			Host.All<BoxCollider>().Select(c =>
+			{
+				var (min, max) = c.Bounds;
+				return (c, c.attachedRigidbody, min, max);
+			}).ToList();
 
 		/// <summary>
 		/// Gravity and force move the body; it comes to rest on top of the solid box it lands on.
