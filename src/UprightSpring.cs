@@ -32,7 +32,7 @@ public class UprightSpring : MonoBehaviour
             UprightSpring spring;
             if(childBody.TryGetComponent<UprightSpring>(out spring)){
                 Vector3 cumulatedP, cumulatedR;
-                GetCumulatedWeightForces(childBody, out cumulatedP, out cumulatedR);
+                spring.GetCumulatedWeightForces(childBody, out cumulatedP, out cumulatedR);
                 Vector3 dir = (body.transform.position - childBody.transform.position).normalized;
                 // Only the part of the child's force along the line between child and parent is
                 // passed on.
@@ -54,7 +54,7 @@ public class UprightSpring : MonoBehaviour
             GameObject childBody = child.gameObject;
             UprightSpring spring;
             if(childBody.TryGetComponent<UprightSpring>(out spring)){
-                GetCumulatedMassPoint(childBody, out float childMass, out Vector3 pos);
+                spring.GetCumulatedMassPoint(childBody, out float childMass, out Vector3 pos);
                 // Each child adds its mass times its lever distance, so the result is a
                 // mass-times-length weight.
                 cumulatedMass += childMass * (pos - body.transform.position).magnitude;

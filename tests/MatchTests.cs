@@ -151,6 +151,21 @@ public class MatchTests : Play
 	}
 
 	[Fact]
+	public void AStrikeOnAnUpperPieceSwaysThePieceBelowUntilTheStackTopples()
+	{
+		var (attacker, defender) = (Player(1), Player(2));
+		Stack(defender, Shield, Shield);
+		var (below, struck) = (defender.pieces[0], defender.pieces[1]);
+		attacker.transform.position = defender.transform.position + new Vector3(-2, 1.2f, 0);
+		attacker.GetComponent<PlayerMotor>().rotationObject.localRotation = Quaternion.Euler(0, 90, 0);
+		Stack(attacker, Sword);
+		Do("key Space");
+		Assert.Equal((20f, "Hit"), (below.health, struck.anim.trigger));
+		Do("run 4");
+		Assert.Equal(new[] { below }, defender.pieces);
+	}
+
+	[Fact]
 	public void ANegativeFactorReboundsOnTheAttacker()
 	{
 		var (attacker, defender) = (Player(3), Player(4));
