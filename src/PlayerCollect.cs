@@ -14,9 +14,8 @@ public class PlayerCollect : MonoBehaviour
 
     public void OnTriggerEnter(Collider other)
     {
-		// Uses the hit collider's rigidbody tag, so a collider without a rigidbody would fail
-		// here.
-		if (other.attachedRigidbody.tag == collectTag)
+		// Uses the hit collider's rigidbody tag; a collider without a rigidbody is no collectable.
+		if (other.attachedRigidbody != null && other.attachedRigidbody.tag == collectTag)
 		{
 			if (other.attachedRigidbody.GetComponent<Collectable>())
 			{

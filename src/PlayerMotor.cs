@@ -116,9 +116,8 @@ public class PlayerMotor : MonoBehaviour
         // still counts as grounded.
         if(Physics.Raycast(position + centerOffset, Vector3.down, out RaycastHit hit2, playerHeight / 2 + 0.01f, groundMask, QueryTriggerInteraction.Ignore))
         {
-            // Snaps the bottom onto the hit point, but the later MovePosition with the unsnapped
-            // position is the one called last in this step.
-            rb.MovePosition(hit2.point + Vector3.up * playerHeight / 2 - centerOffset);
+            // Snaps the bottom onto the hit point.
+            position = hit2.point + Vector3.up * playerHeight / 2 - centerOffset;
             grounded = true;
         }
         else

@@ -330,7 +330,7 @@ public class Tower : MonoBehaviour
 		// attacker, e.g. Attack 5 with factor -2 costs the attacker 10; zero does nothing.
 		if (damage > 0)
 		{
-			var differenceDir = -(defendingPiece.transform.position - attackingPiece.transform.position).normalized;
+			var differenceDir = (defendingPiece.transform.position - attackingPiece.transform.position).normalized;
 
 			defendingPiece.gameObject.GetComponent<UprightSpring>().punch(differenceDir * attackPushForce);
 			defendingPiece.health -= damage;
