@@ -154,10 +154,10 @@ public class MatchTests : Play
 	public void AStrikeOnAnUpperPieceSwaysThePieceBelowUntilTheStackTopples()
 	{
 		var (attacker, defender) = (Player(1), Player(2));
+		Face(attacker, defender);
+		attacker.transform.position += Vector3.up * 1.2f;
 		Stack(defender, Shield, Shield);
 		var (below, struck) = (defender.pieces[0], defender.pieces[1]);
-		attacker.transform.position = defender.transform.position + new Vector3(-2, 1.2f, 0);
-		attacker.GetComponent<PlayerMotor>().rotationObject.localRotation = Quaternion.Euler(0, 90, 0);
 		Stack(attacker, Sword);
 		Do("key Space");
 		Assert.Equal((20f, "Hit"), (below.health, struck.anim.trigger));
