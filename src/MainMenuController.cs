@@ -138,7 +138,7 @@ public class MainMenuController : MonoBehaviour
 			ActivateCurrentButton();
 		}
 
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < playerCount; i++)
 		{
 			string triggerButtonString = $"Joystick{i+1}Button0";
 			// Gamepads are numbered 1 to 4 in KeyCode names while controllers are 0 to 3.
