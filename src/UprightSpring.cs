@@ -17,10 +17,10 @@ public class UprightSpring : MonoBehaviour
     public void simulateMovement(Vector3 move)
     {
         // These read quaternion components, not Euler angles, and feed them to Cos.
-        float sinZ = Mathf.Cos(this.transform.rotation.x), sinX = Mathf.Cos(this.transform.rotation.z);
+        float cosX = Mathf.Cos(this.transform.rotation.x), cosZ = Mathf.Cos(this.transform.rotation.z);
         
         // A heavier or longer chain of spring children gives a smaller sway for the same movement.
-        rotationSpeed -= (0.2f / GetCumulatedTorqueWeight(this.gameObject)) * new Vector3(move.z * sinZ, 0, -move.x * sinX);
+        rotationSpeed -= (0.2f / GetCumulatedTorqueWeight(this.gameObject)) * new Vector3(move.z * cosX, 0, -move.x * cosZ);
     }
     
     private void GetCumulatedWeightForces(GameObject body, out Vector3 positional, out Vector3 rotational){
